@@ -170,18 +170,18 @@ namespace PELDEBEX.ServerCluster.License
                 {
                     var licenseHeaderInfo = _activationWebService.GetLicenseHeaderInfo(serialNumber, activationCode);
 
-                    if (licenseHeaderInfo.Status != Status.ActionSuccessful)
+                    if (licenseHeaderInfo.Status != Status.Successful)
                     {
                         activationCode = new MachineInfo().GetActivationCodeOld();
                         licenseHeaderInfo = _activationWebService.GetLicenseHeaderInfo(serialNumber, activationCode);
                     }
 
-                    if (licenseHeaderInfo.Status == Status.ActionSuccessful &&
+                    if (licenseHeaderInfo.Status == Status.Successful &&
                         licenseHeaderInfo.UpdateDate > updateDate &&
                         licenseHeaderInfo.Version == version)
                     {
                         var licenseInfo = _activationWebService.GetLicenseInfo(serialNumber, activationCode);
-                        if (licenseInfo.Status == Status.ActionSuccessful)
+                        if (licenseInfo.Status == Status.Successful)
                         {
                             var origVersion = _licenseProxy.GetLicenseFileItem();
                             System.IO.File.WriteAllText(licenseFile, licenseInfo.LicenseString);

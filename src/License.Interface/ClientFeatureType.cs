@@ -1,0 +1,29 @@
+namespace PELDEBEX.ServerCluster.License
+{
+    public enum ClientFeatureType
+    {
+        Administration,
+        RunProject,
+        RunProjectBatch,
+        RunProjectData,
+        ExportInformation,
+        RunQueryUpdate,
+        RunQueryUpload,
+        RunQueryEdit,
+        RunAutoFiling,
+        RunUpload,
+        CreateView,
+        RunAutoSplit,
+        ImportApMailFees,
+        DatabaseBackup,
+        MergeExport,
+        EditCaptureImageViewer,
+        ImportVeroidMailFees,
+        CapitalCostRecovery,
+        ManageProject,
+        AddFieldCondition,
+        TaxForm,
+        RunReport,
+        ExportReport
+    }
+}
