@@ -1,4 +1,4 @@
-namespace LHPZ7QtpQhWux8dc8i
+namespace PELDEBEX.ServerCluster.License
 {
     internal class ModuleInitializer
     {
