@@ -12,7 +12,7 @@ namespace PELDEBEX.ServerCluster.License
     public class ClientLicenseMonitor : IMonitor
     {
         private static readonly ILogger Logger;
-        private readonly TimeSpan InternalSpan;
+        private readonly TimeSpan _interval;
         private readonly IClientLicenseManager _clientLicenseManager;
         private Thread _clientLicenseThread;
 
@@ -22,7 +22,7 @@ namespace PELDEBEX.ServerCluster.License
         /// <param name="clientLicenseManager">The client license manager.</param>
         public ClientLicenseMonitor(IClientLicenseManager clientLicenseManager)
         {
-            InternalSpan = new TimeSpan(0, 10, 0);
+            _interval = new TimeSpan(0, 10, 0);
             _clientLicenseManager = clientLicenseManager;
         }
 
@@ -57,7 +57,7 @@ namespace PELDEBEX.ServerCluster.License
                     }
                     _clientLicenseManager.AssignNewFeatures();
                     _clientLicenseManager.RemoveInvalidLicenseAndFeature();
-                    Thread.Sleep(InternalSpan);
+                    Thread.Sleep(_interval);
                     Logger.LogInformation("Client License Manager is restarted.");
                 }
                 catch (ThreadAbortException e)
