@@ -31,8 +31,7 @@ namespace PELDEBEX.ServerCluster.License
         /// </summary>
         public void Start()
         {
-            var threadStart = new ThreadStart(ClientLicenseManager);
-            _clientLicenseThread = new Thread(threadStart) { IsBackground = true, Name = "Client License Manage Thread" };
+            _clientLicenseThread = new Thread(ManageClientLicense) { IsBackground = true, Name = "Client License Manage Thread" };
             _clientLicenseThread.Start();
         }
 
@@ -44,7 +43,7 @@ namespace PELDEBEX.ServerCluster.License
             }
         }
 
-        private void ClientLicenseManager()
+        private void ManageClientLicense()
         {
             while (true)
             {
